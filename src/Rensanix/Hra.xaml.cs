@@ -269,7 +269,7 @@ namespace Rensanix {
 			if (přesouvání || otáčení) {
 				chycený.ReleaseMouseCapture();
 
-				Dílek.Okraje[] okraje = {Dílek.Okraje.Nahoře, Dílek.Okraje.Vpravo, Dílek.Okraje.Dole, Dílek.Okraje.Vlevo};
+				Dílek.Okraje[] okraje = {Dílek.Okraje.Horní, Dílek.Okraje.Vpravo, Dílek.Okraje.Dole, Dílek.Okraje.Vlevo};
 				foreach (Dílek dílek in chycené) {
 					foreach (Dílek otestovaný in plocha.Children) {
 						if (dílek != otestovaný && !dílek.spojené.Contains(otestovaný)) {
