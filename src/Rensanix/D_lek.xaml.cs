@@ -91,7 +91,7 @@ namespace Rensanix
             }
 
             PathFigureCollection figuryOmrníku = new PathFigureCollection();
-            figuryOmrníku.Add(new PathFigure(poziceObrázek, segmentyOmrníku, true));
+            figuryOmrníku.Add(new PathFigure(new Point(poziceObrázek.X * 100, poziceObrázek.Y * 100), segmentyOmrníku, true));
 
             this.obrázek.Source = obrázek;
             this.obrázek.Width = this.velikostPlátna.Width * 100;
@@ -290,7 +290,7 @@ namespace Rensanix
             }
             double sinAlfa = Math.Sin((double)this.Úhel / 180 * Math.PI);
             double cosAlfa = Math.Cos((double)this.Úhel / 180 * Math.PI);
-            return new Point(PoziceNaPlátně.X + souřadnice.X * cosAlfa - souřadnice.Y * sinAlfa, PoziceNaPlátně.Y+ souřadnice.Y * cosAlfa + souřadnice.X * sinAlfa);
+            return new Point(PoziceNaPlátně.X + 50 + (souřadnice.X - 50) * cosAlfa - (souřadnice.Y - 50) * sinAlfa, PoziceNaPlátně.Y + 50 + (souřadnice.Y - 50) * cosAlfa + (souřadnice.X - 50) * sinAlfa);
         }
 
         public Point SouřadniceVedlejšího(Okraje okraj)

@@ -71,6 +71,8 @@ namespace Rensanix
 			if (text.Length == 0)
 				text = "0";
 			long num = long.Parse(text);
+			if (text2.StartsWith("-"))
+				num = -num;
 			if (num > maximum)
 				num = maximum;
 			else if (num < minimum)
