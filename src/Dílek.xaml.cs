@@ -40,23 +40,23 @@ namespace Rensanix
             this.velikostPlátna = velikostPlátna;
             this.úhel = úhel;
 
-            PathSegmentCollection segmentyOmrníku = new PathSegmentCollection();
+            PathSegmentCollection segmentyObrysu = new PathSegmentCollection();
 
             int segment = 0;
-            foreach (object dílek in části) {
+            foreach (object část in části) {
                 List<PathSegment> segmentyOkraje = new List<PathSegment>();
 
-                if (dílek is PathSegment)
+                if (část is PathSegment)
                 {
-                    segmentyOmrníku.Add((PathSegment)dílek);
-                    segmentyOkraje.Add((PathSegment)dílek);
+                    segmentyObrysu.Add((PathSegment)část);
+                    segmentyOkraje.Add((PathSegment)část);
                 }
-                else if (dílek is IEnumerable<PathSegment>)
+                else if (část is IEnumerable<PathSegment>)
                 {
-                    foreach (PathSegment dílekSegment in ((IEnumerable<PathSegment>)dílek))
+                    foreach (PathSegment segmentČásti in ((IEnumerable<PathSegment>)část))
                     {
-                        segmentyOmrníku.Add(dílekSegment);
-                        segmentyOkraje.Add(dílekSegment);
+                        segmentyObrysu.Add(segmentČásti);
+                        segmentyOkraje.Add(segmentČásti);
                     }
                 }
 
@@ -90,15 +90,15 @@ namespace Rensanix
                 }
             }
 
-            PathFigureCollection figuryOmrníku = new PathFigureCollection();
-            figuryOmrníku.Add(new PathFigure(new Point(poziceObrázek.X * 100, poziceObrázek.Y * 100), segmentyOmrníku, true));
+            PathFigureCollection figuryObrysu = new PathFigureCollection();
+            figuryObrysu.Add(new PathFigure(new Point(poziceObrázek.X * 100, poziceObrázek.Y * 100), segmentyObrysu, true));
 
             this.obrázek.Source = obrázek;
             this.obrázek.Width = this.velikostPlátna.Width * 100;
             this.obrázek.Height = this.velikostPlátna.Height * 100;
-            this.obrázek.Clip = new PathGeometry(figuryOmrníku);
+            this.obrázek.Clip = new PathGeometry(figuryObrysu);
 
-            pozadí.Data = new PathGeometry(figuryOmrníku);
+            pozadí.Data = new PathGeometry(figuryObrysu);
 
             Přesunout(pozicePlocha);
             Otočit(úhel);

@@ -7,7 +7,7 @@ namespace Rensanix {
     public partial class HlavníOkno : global::System.Windows.Window {
         
         /// <summary>
-        /// InitializeComponent
+        /// Sestaví hlavní okno
         /// </summary>
         public HlavníOkno() {
             InitializeComponent();
@@ -15,7 +15,7 @@ namespace Rensanix {
 				if(this.vykreslení.Child!=null&&this.vykreslení.Child is Hra&&!((Hra)this.vykreslení.Child).Ukončit()){e.Cancel=true;}
 			};
             this.PreviewKeyDown += new System.Windows.Input.KeyEventHandler(ZmáčknutaKlávesa);
-            this.Loaded+=(object sener, global::System.Windows.RoutedEventArgs e)=>{
+            this.Loaded+=(object sender, global::System.Windows.RoutedEventArgs e)=>{
 				var arguments=Environment.GetCommandLineArgs();
 				if(arguments.Length>=2&&System.IO.File.Exists(arguments[1]))Načíst(true,arguments[1]);
 			};
@@ -167,8 +167,8 @@ namespace Rensanix {
 				if(doc.DocumentElement.Name!="Rensanix"&&doc.DocumentElement.Name!="RensanixSave")throw new Exception();
 				var root="Rensanix";
 				if(doc.DocumentElement.Name=="RensanixSave")root="RensanixSave/Rensanix";
-				string imageId=doc.SelectSingleNode(root+"/Image").InnerText;
-				byte[] bytes=System.Convert.FromBase64String(imageId);
+				string base64=doc.SelectSingleNode(root+"/Image").InnerText;
+				byte[] bytes=System.Convert.FromBase64String(base64);
 				int i=0;
 				var path=System.IO.Path.GetTempPath()+"rensanix/";
 				if(!System.IO.Directory.Exists(path))System.IO.Directory.CreateDirectory(path);

@@ -274,11 +274,11 @@ namespace Rensanix {
 					foreach (Dílek otestovaný in plocha.Children) {
 						if (dílek != otestovaný && !dílek.spojené.Contains(otestovaný)) {
 							foreach (Dílek.Okraje okraj in okraje) {
-								Point okrajZíu = otestovaný.SouřadniceOkraje(Dílek.OpakOkraje(okraj));
-								Point okrajZkuš = dílek.SouřadniceOkraje(okraj);
+								Point okrajOtestovaného = otestovaný.SouřadniceOkraje(Dílek.OpakOkraje(okraj));
+								Point okrajDílku = dílek.SouřadniceOkraje(okraj);
 								if (otestovaný.PoziceObrázek == dílek.SouřadniceVedlejšího(okraj)) {
 									double deltaÚhel = 16;
-									if (dílek.Úhel.VIntervalu(otestovaný.Úhel - deltaÚhel, otestovaný.Úhel + deltaÚhel) && Math.Sqrt(Math.Pow(okrajZíu.X - okrajZkuš.X, 2) + Math.Pow(okrajZíu.Y - okrajZkuš.Y, 2)) <= 30) {
+									if (dílek.Úhel.VIntervalu(otestovaný.Úhel - deltaÚhel, otestovaný.Úhel + deltaÚhel) && Math.Sqrt(Math.Pow(okrajOtestovaného.X - okrajDílku.X, 2) + Math.Pow(okrajOtestovaného.Y - okrajDílku.Y, 2)) <= 30) {
 										otestovaný.spojené.Add(dílek);
 										dílek.spojené.Add(otestovaný);
 

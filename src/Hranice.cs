@@ -11,13 +11,13 @@ namespace Rensanix
 		public Hranice()
 		{
 			hranice = new PathSegmentCollection();
-			int j = Spuštění.náhoda.Next(2) == 1 ? 1 : -1;
-			var i = Spuštění.náhoda.Next(-60, 61) / 10.0;
-			var konec = Spuštění.náhoda.Next(-350, -249) / 10.0 * j;
+			int strana = Spuštění.náhoda.Next(2) == 1 ? 1 : -1;
+			var posun = Spuštění.náhoda.Next(-60, 61) / 10.0;
+			var konec = Spuštění.náhoda.Next(-350, -249) / 10.0 * strana;
 			hranice.Add(new LineSegment(new Point(0.0, 0.0), true));
-			hranice.Add(new LineSegment(new Point(Spuštění.náhoda.Next(350, 451) / 10.0 + i, Spuštění.náhoda.Next(-50, 51) / 10.0), true));
-			hranice.Add(new BezierSegment(new Point(Spuštění.náhoda.Next(250, 351) / 10.0 + i, Spuštění.náhoda.Next(-250, -149) / 10.0 * j), new Point(Spuštění.náhoda.Next(250, 351) / 10.0 + i, konec), new Point(Spuštění.náhoda.Next(450, 551) / 10.0 + i, konec), true));
-			hranice.Add(new BezierSegment(new Point(Spuštění.náhoda.Next(650, 751) / 10.0 + i, konec), new Point(Spuštění.náhoda.Next(650, 751) / 10.0 + i, Spuštění.náhoda.Next(-250, -149) / 10.0 * j), new Point(Spuštění.náhoda.Next(550, 651) / 10.0 + i, Spuštění.náhoda.Next(-50, 51) / 10.0), true));
+			hranice.Add(new LineSegment(new Point(Spuštění.náhoda.Next(350, 451) / 10.0 + posun, Spuštění.náhoda.Next(-50, 51) / 10.0), true));
+			hranice.Add(new BezierSegment(new Point(Spuštění.náhoda.Next(250, 351) / 10.0 + posun, Spuštění.náhoda.Next(-250, -149) / 10.0 * strana), new Point(Spuštění.náhoda.Next(250, 351) / 10.0 + posun, konec), new Point(Spuštění.náhoda.Next(450, 551) / 10.0 + posun, konec), true));
+			hranice.Add(new BezierSegment(new Point(Spuštění.náhoda.Next(650, 751) / 10.0 + posun, konec), new Point(Spuštění.náhoda.Next(650, 751) / 10.0 + posun, Spuštění.náhoda.Next(-250, -149) / 10.0 * strana), new Point(Spuštění.náhoda.Next(550, 651) / 10.0 + posun, Spuštění.náhoda.Next(-50, 51) / 10.0), true));
 			hranice.Add(new LineSegment(new Point(100.0, 0.0), true));
 		}
 		public Hranice(PathSegmentCollection hranice)

@@ -158,9 +158,9 @@ namespace Rensanix
                     if (ok)
                         výběrObrázku.Closed += delegate
                         {
-                            NovéPuzzle mřížka = new NovéPuzzle(obrázek);
-                            mřížka.Owner = Application.Current.MainWindow;
-                            mřížka.ShowDialog();
+                            NovéPuzzle novéPuzzle = new NovéPuzzle(obrázek);
+                            novéPuzzle.Owner = Application.Current.MainWindow;
+                            novéPuzzle.ShowDialog();
                         };
                 };
             výběrObrázku.ShowDialog();
