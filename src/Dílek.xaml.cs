@@ -259,7 +259,7 @@ namespace Rensanix
         public void Otočit(Úhel úhel)
         {
             this.úhel = úhel;
-            this.RenderTransform = new RotateTransform((double)this.úhel, (50 + poziceObrázek.X *100), (50 + poziceObrázek.Y * 100));
+            this.RenderTransform = new RotateTransform(this.úhel, (50 + poziceObrázek.X *100), (50 + poziceObrázek.Y * 100));
         }
 
         public Úhel Úhel
@@ -288,8 +288,8 @@ namespace Rensanix
                     souřadnice = new Point(100, 50);
                     break;
             }
-            double sinAlfa = Math.Sin((double)this.Úhel / 180 * Math.PI);
-            double cosAlfa = Math.Cos((double)this.Úhel / 180 * Math.PI);
+            double sinAlfa = Math.Sin(this.Úhel / 180 * Math.PI);
+            double cosAlfa = Math.Cos(this.Úhel / 180 * Math.PI);
             return new Point(PoziceNaPlátně.X + 50 + (souřadnice.X - 50) * cosAlfa - (souřadnice.Y - 50) * sinAlfa, PoziceNaPlátně.Y + 50 + (souřadnice.Y - 50) * cosAlfa + (souřadnice.X - 50) * sinAlfa);
         }
 

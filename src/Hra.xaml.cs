@@ -145,7 +145,7 @@ namespace Rensanix {
 
 					for (int x = 0; x <= this.svisléHranice.Count; x++) {
 						for (int y = 0; y <= this.vodorovnéHranice.Count; y++) {
-							Dílek dílek = new Dílek(new Point(x, y), new Point(r.Next((int)(pozicePřidávání1.X * 1000), (int)(pozicePřidávání2.X * 1000)) / 1000.0, r.Next((int)(pozicePřidávání1.Y * 1000), (int)(pozicePřidávání2.Y * 1000)) / 1000.0), (Úhel)(možnostOtáčení ? r.Next(360) : 0), obrázek, new Size(this.svisléHranice.Count + 1, this.vodorovnéHranice.Count + 1), Dílek.Hranice(new Point(x, y), this.svisléHranice, this.vodorovnéHranice));
+							Dílek dílek = new Dílek(new Point(x, y), new Point(r.Next((int)(pozicePřidávání1.X * 1000), (int)(pozicePřidávání2.X * 1000)) / 1000.0, r.Next((int)(pozicePřidávání1.Y * 1000), (int)(pozicePřidávání2.Y * 1000)) / 1000.0), možnostOtáčení ? r.Next(360) : 0, obrázek, new Size(this.svisléHranice.Count + 1, this.vodorovnéHranice.Count + 1), Dílek.Hranice(new Point(x, y), this.svisléHranice, this.vodorovnéHranice));
 							Panel.SetZIndex(dílek, r.Next(10000));
 							plocha.Children.Add(dílek);
 
@@ -238,21 +238,12 @@ namespace Rensanix {
 						otáčení = true;
 						poziceChycení = new Point(chycený.PoziceNaPlátně.X + 50, chycený.PoziceNaPlátně.Y + 50);
 						původníÚhel = chycený.Úhel;
-						Úhel? Pi = původníÚhel;
-						double? deltaPi = Pi == null ? (double?)null : (double)Pi;
 						double deltaAlfa = (int)Math.Round(Math.Atan((e.GetPosition(plocha).Y - poziceChycení.Value.Y) / (e.GetPosition(plocha).X - poziceChycení.Value.X)) / Math.PI * 180);
-						deltaPi = deltaPi == null ? (double?)null : deltaPi - (Úhel)deltaAlfa;
-						původníÚhel = deltaPi == null ? (Úhel?)null : (Úhel)deltaPi;
+						původníÚhel -= (Úhel)deltaAlfa;
 						if (e.GetPosition(plocha).X >= poziceChycení.Value.X) {
-							Pi = původníÚhel;
-							deltaPi = Pi == null ? (double?)null : (double)Pi;
-							deltaPi = deltaPi == null ? (double?)null : deltaPi - 180;
-							původníÚhel = deltaPi == null ? (Úhel?)null : (Úhel)deltaPi;
+							původníÚhel -= 180;
 						}
-						Pi = původníÚhel;
-						deltaPi = Pi == null ? (double?)null : (double)Pi;
-						deltaPi = deltaPi == null ? (double?)null : deltaPi % 360;
-						původníÚhel = deltaPi == null ? (Úhel?)null : (Úhel)deltaPi;
+						původníÚhel %= 360;
 					}
 					chycené = chycený.Sousední(true);
 					foreach (Dílek dílek in chycené) {
@@ -283,8 +274,8 @@ namespace Rensanix {
 										dílek.spojené.Add(otestovaný);
 
 										List<Dílek> sousední = dílek.Sousední(true);
-										double sinus = Math.Sin((double)otestovaný.Úhel / 180 * Math.PI);
-										double kosinus = Math.Cos((double)otestovaný.Úhel / 180 * Math.PI);
+										double sinus = Math.Sin(otestovaný.Úhel / 180 * Math.PI);
+										double kosinus = Math.Cos(otestovaný.Úhel / 180 * Math.PI);
 										foreach (Dílek d in sousední) {
 											d.Otočit(otestovaný.Úhel);
 											d.Přesunout(new Point(otestovaný.PoziceNaPlátně.X + (d.PoziceObrázek.X - otestovaný.PoziceObrázek.X) * kosinus * 100 - (d.PoziceObrázek.Y - otestovaný.PoziceObrázek.Y) * sinus * 100, otestovaný.PoziceNaPlátně.Y + (d.PoziceObrázek.Y - otestovaný.PoziceObrázek.Y) * kosinus * 100 + (d.PoziceObrázek.X - otestovaný.PoziceObrázek.X) * sinus * 100), false);
@@ -335,13 +326,13 @@ namespace Rensanix {
 					}
 					poziceChycení = pozice;
 				} else if (otáčení) {
-					Úhel úhel = (Úhel)(int)Math.Round(Math.Atan((pozice.Y - poziceChycení.Value.Y) / (pozice.X - poziceChycení.Value.X)) / Math.PI * 180);
+					Úhel úhel = (int)Math.Round(Math.Atan((pozice.Y - poziceChycení.Value.Y) / (pozice.X - poziceChycení.Value.X)) / Math.PI * 180);
 					if (pozice.X >= poziceChycení.Value.X) {
 						úhel += 180;
 					}
 					úhel += (double)původníÚhel;
-					double sinus = Math.Sin((double)úhel / 180 * Math.PI);
-					double kosinus = Math.Cos((double)úhel / 180 * Math.PI);
+					double sinus = Math.Sin(úhel / 180 * Math.PI);
+					double kosinus = Math.Cos(úhel / 180 * Math.PI);
 					foreach (Dílek dílek in chycené) {
 						dílek.Otočit(úhel);
 						if (dílek != chycený) {
@@ -362,8 +353,8 @@ namespace Rensanix {
 				scrollY = posuvníky.ContentVerticalOffset + posuvníky.ViewportHeight / 2;
 			}
 			koeficient = koeficient * koeficient * koeficient;
-			zvětšovač.Width = 6000 * koeficient;
-			zvětšovač.Height = 4000 * koeficient;
+			zvětšovač.Width = plocha.Width * koeficient;
+			zvětšovač.Height = plocha.Height * koeficient;
 			if (posouvat) {
 				posuvníky.ScrollToHorizontalOffset(scrollX * koeficient / zvětšení - posuvníky.ViewportWidth / 2);
 				posuvníky.ScrollToVerticalOffset(scrollY * koeficient / zvětšení - posuvníky.ViewportHeight / 2);

@@ -63,13 +63,13 @@ namespace Rensanix
             {
                 změněnaVýšky = true;
                 rozměry.Width = box.Hodnota;
-                rozměry.Height = ((double)box.Hodnota) / obrázek.Width * obrázek.Height;
+                rozměry.Height = box.Hodnota / obrázek.Width * obrázek.Height;
             }
             else if (box.Name == "výška")
             {
                 změněnaŠířky = true;
                 rozměry.Height = box.Hodnota;
-                rozměry.Width = Math.Round(((double)box.Hodnota) / obrázek.Height * obrázek.Width);
+                rozměry.Width = Math.Round(box.Hodnota / obrázek.Height * obrázek.Width);
             }
             rozměry.Width = Math.Round(rozměry.Width);
             rozměry.Height = Math.Round(rozměry.Height);

@@ -24,11 +24,11 @@ namespace Rensanix {
         /// Kontrojuje jestli je úhel v daném intervalu, kladný interval
         /// </summary>
         public bool VIntervalu(Úhel první,Úhel druhý){
-			double hodnota=(double)první;
-			double konec=(double)druhý;
+			double hodnota=první;
+			double konec=druhý;
 			if(konec<hodnota)konec+=360;//Interval je za 0 stupnů, posunuje se konec o 360 stupnů dopředu
-			return hodnota<=(double)this&&(double)this<=konec||
-			hodnota<=(double)this+360&&(double)this+360<=konec;
+			return hodnota<=this&&this<=konec||
+			hodnota<=this+360&&this+360<=konec;
 			//Úhel je vklídu kladný, protože záporné úhly jsou nepozorovatelné, tudíž přičtení 360 stupnů nezmění chod algoritmu
 		}
         /// <summary>

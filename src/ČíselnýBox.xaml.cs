@@ -7,7 +7,7 @@ namespace Rensanix
 	public partial class ČíselnýBox : UserControl
 	{
 		public delegate void Delegát(ČíselnýBox box);
-		public event ČíselnýBox.Delegát HodnotaZměněna;
+		public event Delegát HodnotaZměněna;
 
 		private int číslo;
 		private int minimum;
@@ -29,7 +29,7 @@ namespace Rensanix
 			LostFocus += delegate(object sender, RoutedEventArgs e) { Aktualizace(); };
 			nahoru.Click += delegate(object sender, RoutedEventArgs e) { Hodnota += 1; box.Focus(); box.SelectAll(); };
 			dolu.Click += delegate(object sender, RoutedEventArgs e) { Hodnota -= 1; box.Focus(); box.SelectAll(); };
-			box.PreviewKeyDown += delegate(object sender, KeyEventArgs e) { if (e.Key == Key.Return || e.Key == Key.Return) Aktualizace(); };
+			box.PreviewKeyDown += delegate(object sender, KeyEventArgs e) { if (e.Key == Key.Return) Aktualizace(); };
 			Aktualizace();
 		}
 		public int Hodnota
@@ -58,10 +58,8 @@ namespace Rensanix
 		{
 			string text = "";
 			int i = 0;
-			string text2 = box.Text;
-			for (int index = 0; index < text2.Length; index++)
+			foreach (char c in box.Text)
 			{
-				char c = text2[index];
 				if (c >= '0' && c <= '9' && i <= 10)
 				{
 					text += c;
@@ -71,7 +69,7 @@ namespace Rensanix
 			if (text.Length == 0)
 				text = "0";
 			long num = long.Parse(text);
-			if (text2.StartsWith("-"))
+			if (box.Text.StartsWith("-"))
 				num = -num;
 			if (num > maximum)
 				num = maximum;
