@@ -2,6 +2,7 @@ using Microsoft.Win32;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Windows;
@@ -219,7 +220,7 @@ namespace Rensanix {
 								//Pozice obrázku
 								new Point(double.Parse(node.Attributes["imageX"].Value),double.Parse(node.Attributes["imageY"].Value)),
 								//Pozice
-								new Point(double.Parse(node.Attributes["positionX"].Value),double.Parse(node.Attributes["positionY"].Value)),
+								new Point(double.Parse(node.Attributes["positionX"].Value.Replace(",","."),CultureInfo.InvariantCulture),double.Parse(node.Attributes["positionY"].Value.Replace(",","."),CultureInfo.InvariantCulture)),
 								//Úhel
 								double.Parse(node.Attributes["angle"].Value),
 								image,
@@ -245,10 +246,10 @@ namespace Rensanix {
 					}
 			    	foreach(var díl in díly) díl.AktualizovatOkraj(null);
 			    	zIndex=int.Parse(doc.SelectSingleNode("RensanixSave/ZIndex").InnerText);
-			    	zvětšení=double.Parse(doc.SelectSingleNode("RensanixSave/Zoom").InnerText);
+			    	zvětšení=double.Parse(doc.SelectSingleNode("RensanixSave/Zoom").InnerText.Replace(",","."),CultureInfo.InvariantCulture);
 			    	posunuto=new Point(
-			    		double.Parse(doc.SelectSingleNode("RensanixSave/Scroll").Attributes["X"].Value),
-			    		double.Parse(doc.SelectSingleNode("RensanixSave/Scroll").Attributes["Y"].Value)
+			    		double.Parse(doc.SelectSingleNode("RensanixSave/Scroll").Attributes["X"].Value.Replace(",","."),CultureInfo.InvariantCulture),
+			    		double.Parse(doc.SelectSingleNode("RensanixSave/Scroll").Attributes["Y"].Value.Replace(",","."),CultureInfo.InvariantCulture)
 			    		);
 			    	adresa=přetaženo?cesta:dialog.FileName;
 				}

@@ -1,6 +1,7 @@
 using Microsoft.Win32;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -115,7 +116,7 @@ namespace Rensanix {
 
 
 			přiblížení.ValueChanged += (sender, e) => { Přiblížení(přiblížení.Value); };
-			Application.Current.MainWindow.PreviewKeyUp += (sender, e) => {
+			KeyEventHandler klávesyPřiblížení = (sender, e) => {
 				if (Keyboard.IsKeyDown(Key.LeftCtrl) || Keyboard.IsKeyDown(Key.RightCtrl)) {
 					if (e.Key == Key.NumPad0) {
 						přiblížení.Value = 1.0;
@@ -126,6 +127,8 @@ namespace Rensanix {
 					}
 				}
 			};
+			Loaded += (sender, e) => { Application.Current.MainWindow.PreviewKeyUp += klávesyPřiblížení; };
+			Unloaded += (sender, e) => { Application.Current.MainWindow.PreviewKeyUp -= klávesyPřiblížení; };
 			Přiblížení(1.0, false);
 			rozměry.Content = (this.svisléHranice.Count + 1).ToString() + " x " + (this.vodorovnéHranice.Count + 1).ToString();
 			SpočítatZbývající();
@@ -400,6 +403,7 @@ namespace Rensanix {
 			if (Adresa == "" || !System.IO.File.Exists(Adresa)) {
 				jako = true;
 			}
+			XmlTextWriter writer = null;
 			try {
 				SaveFileDialog dialog = null;
 				if (jako) {
@@ -432,7 +436,7 @@ namespace Rensanix {
 					} else {
 						adresa = Adresa;
 					}
-					XmlTextWriter writer = new XmlTextWriter(adresa, System.Text.Encoding.UTF8);
+					writer = new XmlTextWriter(adresa, System.Text.Encoding.UTF8);
 					writer.Formatting = Formatting.Indented;
 					writer.WriteStartDocument();
 					writer.WriteStartElement("RensanixSave");
@@ -440,10 +444,10 @@ namespace Rensanix {
 					writer.WriteAttributeString("version", "1.0");
 					NovéPuzzle.Xml(ref writer, svisléHranice, vodorovnéHranice, obrázek.UriSource, možnostOtáčení, možnostNáhledu);
 					writer.WriteElementString("ZIndex", zIndex.ToString());
-					writer.WriteElementString("Zoom", přiblížení.Value.ToString());
+					writer.WriteElementString("Zoom", přiblížení.Value.ToString(CultureInfo.InvariantCulture));
 					writer.WriteStartElement("Scroll");
-					writer.WriteAttributeString("X", posuvníky.HorizontalOffset.ToString());
-					writer.WriteAttributeString("Y", posuvníky.VerticalOffset.ToString());
+					writer.WriteAttributeString("X", posuvníky.HorizontalOffset.ToString(CultureInfo.InvariantCulture));
+					writer.WriteAttributeString("Y", posuvníky.VerticalOffset.ToString(CultureInfo.InvariantCulture));
 					writer.WriteEndElement();
 					writer.WriteStartElement("Parts");
 					foreach (UIElement element in plocha.Children) {
@@ -452,8 +456,8 @@ namespace Rensanix {
 							writer.WriteStartElement("Part");
 							writer.WriteAttributeString("imageX", dílek.PoziceObrázek.X.ToString());
 							writer.WriteAttributeString("imageY", dílek.PoziceObrázek.Y.ToString());
-							writer.WriteAttributeString("positionX", dílek.PoziceNaPlátně.X.ToString());
-							writer.WriteAttributeString("positionY", dílek.PoziceNaPlátně.Y.ToString());
+							writer.WriteAttributeString("positionX", dílek.PoziceNaPlátně.X.ToString(CultureInfo.InvariantCulture));
+							writer.WriteAttributeString("positionY", dílek.PoziceNaPlátně.Y.ToString(CultureInfo.InvariantCulture));
 							writer.WriteAttributeString("angle", dílek.Úhel.ToString());
 							writer.WriteAttributeString("zIndex", Panel.GetZIndex(dílek).ToString());
 							writer.WriteStartElement("Binding");
@@ -477,6 +481,9 @@ namespace Rensanix {
 					return false;
 				}
 			} catch {
+				if (writer != null) {
+					try { writer.Close(); } catch { }
+				}
 				MessageBox.Show("Nepodařilo se uložit hru", "Chyba", MessageBoxButton.OK, MessageBoxImage.Error);
 			}
 			return false;

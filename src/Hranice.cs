@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Windows;
 using System.Windows.Media;
 using System.Xml;
@@ -124,20 +125,20 @@ namespace Rensanix
 				{
 					var segmentLine = (LineSegment)segment;
 					xml.WriteStartElement("Line");
-					xml.WriteAttributeString("X", segmentLine.Point.X.ToString());
-					xml.WriteAttributeString("Y", segmentLine.Point.Y.ToString());
+					xml.WriteAttributeString("X", segmentLine.Point.X.ToString(CultureInfo.InvariantCulture));
+					xml.WriteAttributeString("Y", segmentLine.Point.Y.ToString(CultureInfo.InvariantCulture));
 					xml.WriteEndElement();
 				}
 				if (segment is BezierSegment)
 				{
 					var segmentBezier = (BezierSegment)segment;
 					xml.WriteStartElement("Bezier");
-					xml.WriteAttributeString("X1", segmentBezier.Point1.X.ToString());
-					xml.WriteAttributeString("Y1", segmentBezier.Point1.Y.ToString());
-					xml.WriteAttributeString("X2", segmentBezier.Point2.X.ToString());
-					xml.WriteAttributeString("Y2", segmentBezier.Point2.Y.ToString());
-					xml.WriteAttributeString("X3", segmentBezier.Point3.X.ToString());
-					xml.WriteAttributeString("Y3", segmentBezier.Point3.Y.ToString());
+					xml.WriteAttributeString("X1", segmentBezier.Point1.X.ToString(CultureInfo.InvariantCulture));
+					xml.WriteAttributeString("Y1", segmentBezier.Point1.Y.ToString(CultureInfo.InvariantCulture));
+					xml.WriteAttributeString("X2", segmentBezier.Point2.X.ToString(CultureInfo.InvariantCulture));
+					xml.WriteAttributeString("Y2", segmentBezier.Point2.Y.ToString(CultureInfo.InvariantCulture));
+					xml.WriteAttributeString("X3", segmentBezier.Point3.X.ToString(CultureInfo.InvariantCulture));
+					xml.WriteAttributeString("Y3", segmentBezier.Point3.Y.ToString(CultureInfo.InvariantCulture));
 					xml.WriteEndElement();
 				}
 			}
@@ -149,11 +150,11 @@ namespace Rensanix
 			foreach (XmlNode segment in xml)
 			{
 				if (segment.Name == "Line")
-					noveBody.Add(new LineSegment(new Point(double.Parse(segment.Attributes["X"].Value), double.Parse(segment.Attributes["Y"].Value)), true));
+					noveBody.Add(new LineSegment(new Point(double.Parse(segment.Attributes["X"].Value.Replace(",", "."), CultureInfo.InvariantCulture), double.Parse(segment.Attributes["Y"].Value.Replace(",", "."), CultureInfo.InvariantCulture)), true));
 				else if (segment.Name == "Bezier")
-					noveBody.Add(new BezierSegment(new Point(double.Parse(segment.Attributes["X1"].Value), double.Parse(segment.Attributes["Y1"].Value)),
-													new Point(double.Parse(segment.Attributes["X2"].Value), double.Parse(segment.Attributes["Y2"].Value)),
-													new Point(double.Parse(segment.Attributes["X3"].Value), double.Parse(segment.Attributes["Y3"].Value)), true));
+					noveBody.Add(new BezierSegment(new Point(double.Parse(segment.Attributes["X1"].Value.Replace(",", "."), CultureInfo.InvariantCulture), double.Parse(segment.Attributes["Y1"].Value.Replace(",", "."), CultureInfo.InvariantCulture)),
+													new Point(double.Parse(segment.Attributes["X2"].Value.Replace(",", "."), CultureInfo.InvariantCulture), double.Parse(segment.Attributes["Y2"].Value.Replace(",", "."), CultureInfo.InvariantCulture)),
+													new Point(double.Parse(segment.Attributes["X3"].Value.Replace(",", "."), CultureInfo.InvariantCulture), double.Parse(segment.Attributes["Y3"].Value.Replace(",", "."), CultureInfo.InvariantCulture)), true));
 			}
 			return new Hranice(noveBody);
 		}

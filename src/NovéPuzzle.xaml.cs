@@ -184,6 +184,7 @@ namespace Rensanix
         }
         private void Uložit()
         {
+            XmlTextWriter xml = null;
             try
             {
                 SaveFileDialog dialog = new SaveFileDialog();
@@ -210,7 +211,7 @@ namespace Rensanix
                             return;
                         }
                     }
-                    XmlTextWriter xml = new XmlTextWriter(dialog.FileName, System.Text.Encoding.UTF8);
+                    xml = new XmlTextWriter(dialog.FileName, System.Text.Encoding.UTF8);
                     xml.Formatting = Formatting.Indented;
                     xml.WriteStartDocument();
                     bool otáčení = this.otáčení.IsChecked.HasValue ? this.otáčení.IsChecked.Value : false;
@@ -222,6 +223,8 @@ namespace Rensanix
             }
             catch
             {
+                if (xml != null)
+                    try { xml.Close(); } catch { }
                 MessageBox.Show("Při ukládání nastala chyba", "Chyba", MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
@@ -239,6 +242,7 @@ namespace Rensanix
             catch (Exception ex)
             {
                 MessageBox.Show(obrázek.AbsoluteUri + "\n" + ex.ToString());
+                throw;
             }
             xml.WriteStartElement("Columns");
             foreach (List<Hranice> sloupce in svisléHranice)

@@ -44,6 +44,7 @@ namespace Rensanix
             {
                 if (Návrat != null)
                     Návrat(true, obrázek);
+                Návrat = null;
                 Close();
             }
         }
@@ -51,6 +52,7 @@ namespace Rensanix
         {
             if (Návrat != null)
                 Návrat(false, null);
+            Návrat = null;
             Close();
         }
         private void Procházet(object sender, RoutedEventArgs e)
@@ -80,7 +82,7 @@ namespace Rensanix
         }
         protected override void OnDrop(DragEventArgs e)
         {
-            base.OnDragOver(e);
+            base.OnDrop(e);
             if (e.Data.GetDataPresent(DataFormats.FileDrop))
             {
                 string[] paths = (string[])e.Data.GetData(DataFormats.FileDrop);
